@@ -153,7 +153,7 @@ namespace ScanImapSample {
             // 
             // btnOK
             // 
-            this.btnOK.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+            this.btnOK.DialogResult = System.Windows.Forms.DialogResult.None;
             this.btnOK.Location = new System.Drawing.Point(248, 257);
             this.btnOK.Name = "btnOK";
             this.btnOK.Size = new System.Drawing.Size(75, 23);
@@ -379,9 +379,9 @@ namespace ScanImapSample {
         private int _typeCode;
 
         /// <summary>
-        /// The button's own DialogResult is applied before this handler runs. Resetting it to None
-        /// keeps the dialog open when validation fails, and OK is set only after every check
-        /// passes.
+        /// The button carries no DialogResult of its own (under Mono a button's result closes the
+        /// dialog before this handler runs), so the dialog stays open when validation fails, and OK
+        /// is set only after every check passes.
         /// </summary>
         private void btnOK_Click( object sender, EventArgs e ) {
             //revert to no default behavior

@@ -8,6 +8,7 @@ using System.IO;
 
 using ComponentPro;
 using ComponentPro.Net.Mail;
+using ScanImapSample;
 
 namespace ScanMessagesSample
 {
@@ -168,6 +169,7 @@ namespace ScanMessagesSample
         {
             if (e.Error != null)
             {
+                EnableProgress(false);
                 Util.ShowError(e.Error);
                 return;
             }

@@ -1,0 +1,15 @@
+// Stand-in for the mail library's type of the same name (see the README).
+namespace ComponentPro.Net.Mail
+{
+    public class BounceType
+    {
+        internal BounceType(int code, string name)
+        {
+            Code = code;
+            Name = name;
+        }
+
+        public int Code { get; }
+        public string Name { get; }
+    }
+}
