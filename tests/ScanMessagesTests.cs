@@ -150,6 +150,7 @@ namespace ScanMessagesSample.Tests
         public void Custom_signature_added_then_modified_in_the_dialogs_identifies_the_next_scans()
         {
             int opened = 0;
+            bool stayedOpen = false;
             Ui.Run(form =>
             {
                 string dir = Ui.CopyData();
@@ -184,11 +185,18 @@ namespace ScanMessagesSample.Tests
                     Ui.Get<ComboBox>(f, "cbxType").Text = "Recipient";
                     Ui.Get<CheckBox>(f, "chkContent").Checked = false;
                     ok.PerformClick();
-                    Assert.True(f.Visible);
                     Assert.Equal(new[] { "Please enter signature regex pattern", "Please choose a category", "Please choose a type", "Please choose at least one part (body text, html, subject,...)" },
                         Ui.Seen.Skip(2));
-                    Ui.Get<CheckBox>(f, "chkContent").Checked = true;
-                    ok.PerformClick();
+                    // The refusals must leave the dialog open once its modal loop has run again.
+                    Timer later = new Timer { Interval = 300, Enabled = true };
+                    later.Tick += delegate
+                    {
+                        later.Dispose();
+                        stayedOpen = f.Visible;
+                        Ui.Get<CheckBox>(f, "chkContent").Checked = true;
+                        ok.PerformClick();
+                    };
+                    return;
                 }
                 else if (f is Signature)
                 {
@@ -201,6 +209,7 @@ namespace ScanMessagesSample.Tests
                 f.Close();
             });
             Assert.Equal(2, opened);
+            Assert.True(stayedOpen);
         }
 
         [Fact]

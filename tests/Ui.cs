@@ -75,7 +75,18 @@ namespace ScanMessagesSample.Tests
                             {
                                 FieldInfo text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
                                 Seen.Add(text != null ? (string)text.GetValue(f) : f.GetType().Name);
-                                f.BeginInvoke(new Action(() => (handle ?? (d => d.Close()))(f)));
+                                f.BeginInvoke(new Action(() =>
+                                {
+                                    try
+                                    {
+                                        (handle ?? (d => d.Close()))(f);
+                                    }
+                                    catch (Exception ex)
+                                    {
+                                        error = error ?? ex;
+                                        f.Close();
+                                    }
+                                }));
                             }
                         };
                         timer.Start();
@@ -86,7 +97,7 @@ namespace ScanMessagesSample.Tests
                 }
                 catch (Exception ex)
                 {
-                    error = ex;
+                    error = error ?? ex;
                 }
                 done.Set();
             });
