@@ -91,7 +91,7 @@ namespace ComponentPro.Net.Mail
 
         /// <summary>
         /// Reads every file of the folder on a worker thread and raises the events on the caller's
-        /// thread.
+        /// thread, waiting for each to be handled.
         /// </summary>
         public void ProcessMessagesAsync(string path)
         {
@@ -126,11 +126,12 @@ namespace ComponentPro.Net.Mail
                     BounceResult result = ProcessMessage(files[i]);
                     results.Add(result);
                     ProgressEventArgs e = new ProgressEventArgs(result, i + 1, files.Length);
+                    // Sent, not posted: the scan keeps pace with the window, so a cancel stops it in time.
                     if (result.MailMessage != null)
                     {
-                        operation.Post(delegate { Processed?.Invoke(this, new ProcessedEventArgs(result, e.Current, e.Total)); }, null);
+                        operation.SynchronizationContext.Send(delegate { Processed?.Invoke(this, new ProcessedEventArgs(result, e.Current, e.Total)); }, null);
                     }
-                    operation.Post(delegate { Progress?.Invoke(this, e); }, null);
+                    operation.SynchronizationContext.Send(delegate { Progress?.Invoke(this, e); }, null);
                 }
             }
             catch (Exception ex)

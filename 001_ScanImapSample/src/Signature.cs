@@ -380,8 +380,8 @@ namespace ScanImapSample {
 
         /// <summary>
         /// The button carries no DialogResult of its own (under Mono a button's result closes the
-        /// dialog before this handler runs), so the dialog stays open when validation fails, and OK
-        /// is set only after every check passes.
+        /// dialog even when this handler resets it), so the dialog stays open when validation
+        /// fails, and OK is set only after every check passes.
         /// </summary>
         private void btnOK_Click( object sender, EventArgs e ) {
             //revert to no default behavior
