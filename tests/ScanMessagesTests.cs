@@ -112,10 +112,7 @@ namespace ScanMessagesSample.Tests
                 }
                 f.Close();
             });
-            Assert.Equal(2, errors.Count);
-            Assert.StartsWith("empty.eml: ", errors[0]);
-            Assert.StartsWith("notes.txt: ", errors[1]);
-            Assert.All(errors, e => Assert.True(e.Length > e.IndexOf(": ") + 2));
+            Assert.Equal(new[] { "empty.eml: End of stream.", "notes.txt: Failed to parse message headers." }, errors);
         }
 
         [Fact]
@@ -226,7 +223,8 @@ namespace ScanMessagesSample.Tests
                 string dir = Ui.CopyData();
                 Ui.Scan(form, dir, true);
                 // Analyzed first, it wins over the hard report, and its unmarked delete keeps the file.
-                Assert.Equal(new[] { "Custom", "False" }, Ui.Row(form, "failed.eml").Skip(3).Take(3).Where((c, i) => i != 1));
+                Assert.Equal("Custom", Ui.Row(form, "failed.eml")[3]);
+                Assert.Equal("False", Ui.Row(form, "failed.eml")[5]);
                 Assert.True(File.Exists(Path.Combine(dir, "failed.eml")));
                 // Analyzed after, it loses to the soft report.
                 Assert.Equal("Soft", Ui.Row(form, "delayed.eml")[3]);

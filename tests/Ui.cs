@@ -13,8 +13,8 @@ using Xunit;
 namespace ScanMessagesSample.Tests
 {
     /// <summary>
-    /// Runs the main window on its own STA thread, hands each modal dialog that opens to the test
-    /// from a timer, and reads the window's private controls.
+    /// Runs the main window on one shared STA thread, hands each modal dialog that opens to the
+    /// test from a timer, and reads the window's private controls.
     /// </summary>
     internal static class Ui
     {
