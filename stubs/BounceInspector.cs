@@ -266,10 +266,14 @@ namespace ComponentPro.Net.Mail
             {
                 return ((MessagePart)attachment).Message?.ToString();
             }
-            MimePart part = (MimePart)attachment;
-            if (part is TextPart || part.Content == null)
+            if (attachment is TextPart)
             {
-                return (part as TextPart)?.Text;
+                return ((TextPart)attachment).Text;
+            }
+            MimePart part = (MimePart)attachment;
+            if (part.Content == null)
+            {
+                return null;
             }
             using (MemoryStream stream = new MemoryStream())
             {
