@@ -43,17 +43,24 @@ namespace ScanMessagesSample {
                 info.Delete.ToString() } );
         }
 
+        /// <summary>
+        /// Takes the values that the Signature dialog closed with.
+        /// </summary>
+        private static void CopyFromDialog( SignatureInfo info, Signature f ) {
+            info.RegexPattern = f.Pattern;
+            info.SignaturePart = f.Part;
+            info.CategoryCode = f.CategoryCode;
+            info.TypeCode = f.TypeCode;
+            info.Delete = f.Delete;
+        }
+
         private void btnAdd_Click( object sender, EventArgs e ) {
             using ( Signature f = new Signature( this._filter, false ) ) {
                 if ( f.ShowDialog( this ) == DialogResult.OK ) {
                     SignatureInfo info = new SignatureInfo();
                     // CheckFirst is read from the dialog's checkbox, so it is read before the dialog is disposed.
                     info.Index = this._filter.AddSignature( f.Pattern, f.Part, f.CategoryCode, f.TypeCode, f.Delete, f.CheckFirst );
-                    info.RegexPattern = f.Pattern;
-                    info.SignaturePart = f.Part;
-                    info.CategoryCode = f.CategoryCode;
-                    info.TypeCode = f.TypeCode;
-                    info.Delete = f.Delete;
+                    CopyFromDialog( info, f );
                     this._signatures.Add( info );
                     this.ltvSignatures.Items.Add( this.CreateItem( info ) );
                 }
@@ -74,11 +81,7 @@ namespace ScanMessagesSample {
                 f.Delete = info.Delete;
                 if ( f.ShowDialog( this ) == DialogResult.OK ) {
                     this._filter.UpdateSignature( info.Index, f.Pattern, f.Part, f.CategoryCode, f.TypeCode, f.Delete );
-                    info.RegexPattern = f.Pattern;
-                    info.SignaturePart = f.Part;
-                    info.CategoryCode = f.CategoryCode;
-                    info.TypeCode = f.TypeCode;
-                    info.Delete = f.Delete;
+                    CopyFromDialog( info, f );
                     this.ltvSignatures.Items[row] = this.CreateItem( info );
                 }
             }
