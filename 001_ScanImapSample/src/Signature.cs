@@ -399,6 +399,19 @@ namespace ScanImapSample {
                 MessageBox.Show( "Please choose a type", "BounceInspector", MessageBoxButtons.OK );
                 return;
             }
+            // Starts empty and ORs in one flag per ticked box. For example, Subject plus Headers
+            // gives both flags, and nothing ticked stays NoPart and is rejected.
+            this._part = ComponentPro.Net.Mail.BounceSignaturePart.NoPart;
+            if ( this.chkContent.Checked ) { this._part |= ComponentPro.Net.Mail.BounceSignaturePart.BodyText; }
+            if ( this.chkSubject.Checked ) { this._part |= ComponentPro.Net.Mail.BounceSignaturePart.Subject; }
+            if ( this.chkBodyHtml.Checked ) { this._part |= ComponentPro.Net.Mail.BounceSignaturePart.BodyHtml; }
+            if ( this.chkHeaders.Checked ) { this._part |= ComponentPro.Net.Mail.BounceSignaturePart.Headers; }
+            if ( this.chkAttachmentsName.Checked ) { this._part |= ComponentPro.Net.Mail.BounceSignaturePart.AttachmentName; }
+            if ( this.chkAttachmentsContent.Checked ) { this._part |= ComponentPro.Net.Mail.BounceSignaturePart.AttachmentContents; }
+            if ( this._part == ComponentPro.Net.Mail.BounceSignaturePart.NoPart ) {
+                MessageBox.Show( "Please choose at least one part (body text, html, subject,...)", "BounceInspector", MessageBoxButtons.OK );
+                return;
+            }
             //no error found
             //check for the actual category and type code to pass on to the list
             bool isExisting = false;
@@ -428,19 +441,6 @@ namespace ScanImapSample {
             if ( !isExisting ) {
                 this._filter.AddBounceType( Signature._uniqueCode += 1, this.cbxType.Text );
                 this._typeCode = Signature._uniqueCode;
-            }
-            // Starts empty and ORs in one flag per ticked box. For example, Subject plus Headers
-            // gives both flags, and nothing ticked stays NoPart and is rejected.
-            this._part = ComponentPro.Net.Mail.BounceSignaturePart.NoPart;
-            if ( this.chkContent.Checked ) { this._part |= ComponentPro.Net.Mail.BounceSignaturePart.BodyText; }
-            if ( this.chkSubject.Checked ) { this._part |= ComponentPro.Net.Mail.BounceSignaturePart.Subject; }
-            if ( this.chkBodyHtml.Checked ) { this._part |= ComponentPro.Net.Mail.BounceSignaturePart.BodyHtml; }
-            if ( this.chkHeaders.Checked ) { this._part |= ComponentPro.Net.Mail.BounceSignaturePart.Headers; }
-            if ( this.chkAttachmentsName.Checked ) { this._part |= ComponentPro.Net.Mail.BounceSignaturePart.AttachmentName; }
-            if ( this.chkAttachmentsContent.Checked ) { this._part |= ComponentPro.Net.Mail.BounceSignaturePart.AttachmentContents; }
-            if ( this._part == ComponentPro.Net.Mail.BounceSignaturePart.NoPart ) {
-                MessageBox.Show( "Please choose at least one part (body text, html, subject,...)", "BounceInspector", MessageBoxButtons.OK );
-                return;
             }
             this._delete = this.chkDelete.Checked;
             this._pattern = this.txtPattern.Text;

@@ -45,8 +45,8 @@ namespace ScanImapSample
             try {
                 // CreateSubKey opens the key or creates it if missing, so reads and writes never
                 // need it to exist beforehand.
-                RegistryKey rkmc = Registry.CurrentUser.CreateSubKey( @"SOFTWARE\ComponentPro\Samples\SampleScanImap" );
-                rkmc.SetValue( keyName, value );
+                using ( RegistryKey rkmc = Registry.CurrentUser.CreateSubKey( @"SOFTWARE\ComponentPro\Samples\SampleScanImap" ) )
+                    rkmc.SetValue( keyName, value );
             }
             catch {
             }
@@ -57,8 +57,8 @@ namespace ScanImapSample
         /// </summary>
         public static object GetProperty( string keyName, object defaultValue ) {
             try {
-                RegistryKey rkmc = Registry.CurrentUser.CreateSubKey( @"SOFTWARE\ComponentPro\Samples\SampleScanImap" );
-                return rkmc.GetValue( keyName, defaultValue );
+                using ( RegistryKey rkmc = Registry.CurrentUser.CreateSubKey( @"SOFTWARE\ComponentPro\Samples\SampleScanImap" ) )
+                    return rkmc.GetValue( keyName, defaultValue );
             }
             catch {
                 return defaultValue;
@@ -69,10 +69,10 @@ namespace ScanImapSample
         }
         public static int GetIntProperty( string keyName, int defaultValue ) {
             try {
-                RegistryKey rkmc = Registry.CurrentUser.CreateSubKey( @"SOFTWARE\ComponentPro\Samples\SampleScanImap" );
                 // The stored value is turned into text and parsed, so a non-numeric entry falls
                 // back to defaultValue.
-                return Int32.Parse( rkmc.GetValue( keyName, defaultValue ).ToString() );
+                using ( RegistryKey rkmc = Registry.CurrentUser.CreateSubKey( @"SOFTWARE\ComponentPro\Samples\SampleScanImap" ) )
+                    return Int32.Parse( rkmc.GetValue( keyName, defaultValue ).ToString() );
             }
             catch {
                 return defaultValue;
