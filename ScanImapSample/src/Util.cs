@@ -27,7 +27,7 @@ namespace ScanImapSample
         private static extern IntPtr GetMenuItemID( IntPtr hMenu, int nPos );
 
         [DllImport( "User32" )]
-        private static extern int GetMenuItemCount( IntPtr hWnd );
+        private static extern int GetMenuItemCount( IntPtr hMenu );
 
         private const int MF_BYCOMMAND = 0x0;
         private const int MF_ENABLED = 0x0;
@@ -45,8 +45,8 @@ namespace ScanImapSample
             try {
                 // CreateSubKey opens the key or creates it if missing, so reads and writes never
                 // need it to exist beforehand.
-                using ( RegistryKey rkmc = Registry.CurrentUser.CreateSubKey( @"SOFTWARE\ComponentPro\Samples\SampleScanImap" ) )
-                    rkmc.SetValue( keyName, value );
+                using ( RegistryKey key = Registry.CurrentUser.CreateSubKey( @"SOFTWARE\ComponentPro\Samples\SampleScanImap" ) )
+                    key.SetValue( keyName, value );
             }
             catch {
             }
@@ -57,8 +57,8 @@ namespace ScanImapSample
         /// </summary>
         public static object GetProperty( string keyName, object defaultValue ) {
             try {
-                using ( RegistryKey rkmc = Registry.CurrentUser.CreateSubKey( @"SOFTWARE\ComponentPro\Samples\SampleScanImap" ) )
-                    return rkmc.GetValue( keyName, defaultValue );
+                using ( RegistryKey key = Registry.CurrentUser.CreateSubKey( @"SOFTWARE\ComponentPro\Samples\SampleScanImap" ) )
+                    return key.GetValue( keyName, defaultValue );
             }
             catch {
                 return defaultValue;
@@ -71,8 +71,8 @@ namespace ScanImapSample
             try {
                 // The stored value is turned into text and parsed, so a non-numeric entry falls
                 // back to defaultValue.
-                using ( RegistryKey rkmc = Registry.CurrentUser.CreateSubKey( @"SOFTWARE\ComponentPro\Samples\SampleScanImap" ) )
-                    return Int32.Parse( rkmc.GetValue( keyName, defaultValue ).ToString() );
+                using ( RegistryKey key = Registry.CurrentUser.CreateSubKey( @"SOFTWARE\ComponentPro\Samples\SampleScanImap" ) )
+                    return Int32.Parse( key.GetValue( keyName, defaultValue ).ToString() );
             }
             catch {
                 return defaultValue;
@@ -86,20 +86,20 @@ namespace ScanImapSample
         /// </summary>
         public static void ShowError( Exception exc ) {
             if ( exc.InnerException != null )
-                System.Windows.Forms.MessageBox.Show( System.String.Format( "An error occurred: {0}", (object) exc.InnerException.Message ), "Error" );
+                System.Windows.Forms.MessageBox.Show( System.String.Format( "An error occurred: {0}", exc.InnerException.Message ), "Error" );
             else
-                System.Windows.Forms.MessageBox.Show( System.String.Format( "An error occurred: {0}", (object) exc.Message ), "Error" );
+                System.Windows.Forms.MessageBox.Show( System.String.Format( "An error occurred: {0}", exc.Message ), "Error" );
         }
 
         public static void ShowError( Exception exc, String msg ) {
             if ( exc.InnerException != null )
-                System.Windows.Forms.MessageBox.Show( System.String.Format( "{0}. An error occurred: {1}", msg, (object) exc.InnerException.Message ), "Error" );
+                System.Windows.Forms.MessageBox.Show( System.String.Format( "{0}. An error occurred: {1}", msg, exc.InnerException.Message ), "Error" );
             else
-                System.Windows.Forms.MessageBox.Show( System.String.Format( "{0}. An error occurred: {1}", msg, (object) exc.Message ), "Error" );
+                System.Windows.Forms.MessageBox.Show( System.String.Format( "{0}. An error occurred: {1}", msg, exc.Message ), "Error" );
         }
 
         #region Form helpers
-        private static Dictionary<string, bool> _map = new Dictionary<string, bool>();
+        private static Dictionary<string, bool> _closeEnabled = new Dictionary<string, bool>();
         /// <summary>
         /// Takes the last item of the window's system menu as Close. Its command id is passed with
         /// MF_GRAYED or MF_ENABLED, and MF_BYCOMMAND is zero, so the id is used as a command, not a
@@ -107,8 +107,8 @@ namespace ScanImapSample
         /// </summary>
         private static void EnableCloseButtonInt( Form form, bool enable ) {
             IntPtr hMenu = GetSystemMenu( form.Handle, false );
-            int hMenuItemCount = GetMenuItemCount( hMenu );
-            IntPtr close = GetMenuItemID( hMenu, hMenuItemCount - 1 );
+            int menuItemCount = GetMenuItemCount( hMenu );
+            IntPtr close = GetMenuItemID( hMenu, menuItemCount - 1 );
             EnableMenuItem( hMenu, close, enable ? MF_ENABLED : MF_GRAYED );
         }
 
@@ -117,14 +117,14 @@ namespace ScanImapSample
 
             // Entries are keyed by form.Name, so forms sharing a name share one state, and the
             // Resize handler is attached only to the first of them.
-            if ( !_map.ContainsKey( form.Name ) ) {
-                lock (_map) {
-                    _map.Add( form.Name, enable );
+            if ( !_closeEnabled.ContainsKey( form.Name ) ) {
+                lock (_closeEnabled) {
+                    _closeEnabled.Add( form.Name, enable );
                     form.Resize += new EventHandler( form_Resize );
                 }
             }
             else {
-                _map[form.Name] = enable;
+                _closeEnabled[form.Name] = enable;
             }
         }
 
@@ -134,7 +134,7 @@ namespace ScanImapSample
         /// </summary>
         private static void form_Resize( object sender, EventArgs e ) {
             Form f = (Form) sender;
-            if ( !_map[f.Name] ) {
+            if ( !_closeEnabled[f.Name] ) {
                 Util.EnableCloseButtonInt( f, false );
             }
         }
@@ -144,8 +144,7 @@ namespace ScanImapSample
         /// SelectedItem returns the enum value.
         /// </summary>
         public static void PopulateEnum(Type enumType, ComboBox ddl) {
-            System.Array arr = Enum.GetValues( enumType );
-            foreach ( object a in arr ) {
+            foreach ( object a in Enum.GetValues( enumType ) ) {
                 ddl.Items.Add( a );
             }
         }
