@@ -16,7 +16,7 @@ namespace ScanImapSample {
         private Button btnCancel;
         private GroupBox grbSignature;
         private GroupBox grbGeneral;
-        private Label label1;
+        private Label lblExample;
         private CheckBox chkContent;
         private CheckBox chkSubject;
         private TextBox txtPattern;
@@ -135,7 +135,7 @@ namespace ScanImapSample {
             this.chkAttachmentsContent = new System.Windows.Forms.CheckBox();
             this.chkAttachmentsName = new System.Windows.Forms.CheckBox();
             this.chkBodyHtml = new System.Windows.Forms.CheckBox();
-            this.label1 = new System.Windows.Forms.Label();
+            this.lblExample = new System.Windows.Forms.Label();
             this.chkContent = new System.Windows.Forms.CheckBox();
             this.chkSubject = new System.Windows.Forms.CheckBox();
             this.txtPattern = new System.Windows.Forms.TextBox();
@@ -176,7 +176,7 @@ namespace ScanImapSample {
             this.grbSignature.Controls.Add(this.chkAttachmentsContent);
             this.grbSignature.Controls.Add(this.chkAttachmentsName);
             this.grbSignature.Controls.Add(this.chkBodyHtml);
-            this.grbSignature.Controls.Add(this.label1);
+            this.grbSignature.Controls.Add(this.lblExample);
             this.grbSignature.Controls.Add(this.chkContent);
             this.grbSignature.Controls.Add(this.chkSubject);
             this.grbSignature.Controls.Add(this.txtPattern);
@@ -224,14 +224,14 @@ namespace ScanImapSample {
             this.chkBodyHtml.TabIndex = 4;
             this.chkBodyHtml.Text = "Check on Body HTML";
             // 
-            // label1
+            // lblExample
             // 
-            this.label1.AutoSize = true;
-            this.label1.Location = new System.Drawing.Point(66, 39);
-            this.label1.Name = "label1";
-            this.label1.Size = new System.Drawing.Size(200, 13);
-            this.label1.TabIndex = 20;
-            this.label1.Text = "e.g. <(\\S+@\\S+\\w)>.*recipient unknown";
+            this.lblExample.AutoSize = true;
+            this.lblExample.Location = new System.Drawing.Point(66, 39);
+            this.lblExample.Name = "lblExample";
+            this.lblExample.Size = new System.Drawing.Size(200, 13);
+            this.lblExample.TabIndex = 20;
+            this.lblExample.Text = "e.g. <(\\S+@\\S+\\w)>.*recipient unknown";
             // 
             // chkContent
             // 
@@ -415,12 +415,12 @@ namespace ScanImapSample {
             //no error found
             //check for the actual category and type code to pass on to the list
             bool isExisting = false;
-            foreach ( BounceCategory t in this._filter.BounceCategories.Values ) {
+            foreach ( BounceCategory c in this._filter.BounceCategories.Values ) {
                 // Names are matched case-insensitively, so "Hard" reuses an existing "hard" entry
                 // instead of creating a duplicate.
-                if ( String.Compare( t.Name, this.cbxCategory.Text, true ) == 0 ) {
+                if ( String.Compare( c.Name, this.cbxCategory.Text, true ) == 0 ) {
                     isExisting = true;
-                    this._categoryCode = t.Code;
+                    this._categoryCode = c.Code;
                     break;
                 }
             }
